@@ -1,0 +1,74 @@
+using System;
+using System.ComponentModel;
+
+namespace SelroLia.Model.Model3D
+{
+	/// <summary>
+	/// A bindable holder for one value. Only the Val setter raises PropertyChanged. The
+	/// constructors set the field directly and do not raise it.
+	/// </summary>
+	[Serializable()]
+	public class WrapperS<TObj> : INotifyPropertyChanged
+	{
+		#region Внутренняя реализация
+
+		private TObj m_obj;
+
+		// Событие
+		public virtual event PropertyChangedEventHandler PropertyChanged;
+		#endregion
+
+		#region Дополнительные методы
+
+		protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+		{
+			PropertyChangedEventHandler handler = this.PropertyChanged;
+			if (handler != null) handler(value0, value1);
+		}
+		#endregion
+
+		#region Доступ
+
+		public TObj Val
+		{
+			get { return this.m_obj; }
+			set
+			{
+				this.m_obj = value;
+				// The name passed must stay "Val" to match the property, or bindings miss the
+				// change.
+				string _val_0 = "Val";
+				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(_val_0));
+			}
+		}
+		#endregion
+
+		#region Конструкторы
+
+		public WrapperS() { }
+
+		public WrapperS(TObj obj)
+		{
+			this.m_obj = obj;
+		}
+
+		/// <summary>
+		/// Copies the held value only, not the event subscribers. A reference-type value is shared
+		/// with the source.
+		/// </summary>
+		public WrapperS(WrapperS<TObj> wrap)
+		{
+			TObj _src_0 = wrap.m_obj;
+			this.m_obj = _src_0;
+		}
+		#endregion
+
+		#region Доп. методы
+
+		public void RaiseOnPropertyChanged(string propName)
+		{
+			this.raise_PropertyChanged(this, new PropertyChangedEventArgs(propName));
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,7 @@
+namespace vc.cppcli.modopts {
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class ThisPointer {
+	}
+}
