@@ -14,12 +14,13 @@ namespace SelroLia
 	public class TFMenuItem
 	{
 		/// <summary>
-		/// A new item is a separator with license flag 0 and no popup entries. Id stays 0 even
-		/// though its declared default is -1.
+		/// A new item is a separator with license flag 0, Id -1 (its declared default) and no
+		/// popup entries.
 		/// </summary>
 		public TFMenuItem()
 		{
 			m_LicenseFlag = 0;
+			m_Id = -1;
 			m_type = TFCommandType.eSeparator;
 			m_popup = new List<TFMenuItem>();
 		}

@@ -422,14 +422,15 @@ namespace SelroLia.FunctionTemplates
 		}
 
 		/// <summary>
-		/// Returns what IsEqual returns against the snapshot.
+		/// True when the templates differ from the snapshot. The snapshot's templates are matched
+		/// through this manager's own map, so that map must be current.
 		/// </summary>
 		public bool IsAnyChangedSinceRollBackPoint()
 		{
 			FunctionTemplatesManager _rbs_0 = _rollBackState;
 			if (_rbs_0 == null)
 				return false;
-			return IsEqual(_rbs_0);
+			return !_rbs_0.IsEqual(this);
 		}
 
 		public void UpdateMapTemplates()

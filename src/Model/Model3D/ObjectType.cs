@@ -294,7 +294,7 @@ namespace SelroLia.Model.Model3D
 		/// <summary>
 		/// A parameter declared on a node hides a parent's parameter with the same key. The walk
 		/// goes up only while UsedParentParameters is true. With bForTestCompatible set, parameters
-		/// whose mode is Disable are skipped.
+		/// whose Compatible is NotUsed are skipped.
 		/// </summary>
 		public Dictionary<int, TypeParameter> GetAllParameters(bool bForTestCompatible)
 		{
@@ -307,7 +307,7 @@ namespace SelroLia.Model.Model3D
 				{
 					foreach (var pair in node.Parameters)
 					{
-						if ((!bForTestCompatible || pair.Value.Compatible != SelroLia.Model.Model3D.CompatibleMode.Disable) && !dictionary.ContainsKey(pair.Key))
+						if ((!bForTestCompatible || pair.Value.Compatible != ParameterInTestCompatibleTypes.NotUsed) && !dictionary.ContainsKey(pair.Key))
 						{
 							TypeParameter parameter = pair.Value;
 							int key = pair.Key;

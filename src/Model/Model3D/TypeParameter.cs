@@ -179,8 +179,8 @@ namespace SelroLia.Model.Model3D
 		#region Методы класса TypeParameter
 
 		/// <summary>
-		/// AutoIncrement is not copied, so the copy always has false. Unit and Quantity go through
-		/// their setters, so the cached Guids are parsed again when read.
+		/// Unit and Quantity go through their setters, so the cached Guids are parsed again when
+		/// read.
 		/// </summary>
 		public TypeParameter Copy()
 		{
@@ -191,6 +191,7 @@ namespace SelroLia.Model.Model3D
 			_tpnew.Unit = this.Unit;
 			_tpnew.Quantity = this.Quantity;
 			_tpnew.m_ParameterInTestCompatibleTypes = this.m_ParameterInTestCompatibleTypes;
+			_tpnew.m_autoIncrement = this.m_autoIncrement;
 			return _tpnew;
 		}
 
