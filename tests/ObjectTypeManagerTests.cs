@@ -15,16 +15,16 @@ namespace SelroLia.Tests
 		public ObjectTypeManagerTests()
 		{
 			m_pipe = ObjectTypeManager.NewObjectType();
-			m_pipe.ParametersAsList.Add(Parameter("D", "10", "Length", ParameterInTestCompatibleTypes.AMoreEqualB));
-			m_pipe.ParametersAsList.Add(Parameter("Color", "red", "", ParameterInTestCompatibleTypes.NotUsed));
+			m_pipe.ParametersAsList.Add(TypeParameterTests.Parameter("D", "10", "Length", ParameterInTestCompatibleTypes.AMoreEqualB));
+			m_pipe.ParametersAsList.Add(TypeParameterTests.Parameter("Color", "red", "", ParameterInTestCompatibleTypes.NotUsed));
 			m_pipeChild = ObjectTypeManager.NewObjectType();
 			m_pipeChild.UsedParentParameters = true;
 			m_pipeOwnChild = ObjectTypeManager.NewObjectType();
 			m_pipe.AddChildren(m_pipeChild);
 			m_pipe.AddChildren(m_pipeOwnChild);
 			m_valve = ObjectTypeManager.NewObjectType();
-			m_valve.ParametersAsList.Add(Parameter("D", "8", "Length", ParameterInTestCompatibleTypes.NotUsed));
-			m_valve.ParametersAsList.Add(Parameter("Color", "blue", "", ParameterInTestCompatibleTypes.NotUsed));
+			m_valve.ParametersAsList.Add(TypeParameterTests.Parameter("D", "8", "Length", ParameterInTestCompatibleTypes.NotUsed));
+			m_valve.ParametersAsList.Add(TypeParameterTests.Parameter("Color", "blue", "", ParameterInTestCompatibleTypes.NotUsed));
 			m_valveChild = ObjectTypeManager.NewObjectType();
 			m_valve.AddChildren(m_valveChild);
 			m_other = ObjectTypeManager.NewObjectType();
@@ -38,14 +38,6 @@ namespace SelroLia.Tests
 			m_manager.QManager = new QuantityManager();
 			m_manager.ObjectTypes = new List<ObjectType> { m_pipe, m_valve, m_other };
 			m_manager.TrackTypes = new List<ObjectType> { m_track };
-		}
-
-		static TypeParameter Parameter(string name, string value, string quantity, ParameterInTestCompatibleTypes rule)
-		{
-			TypeParameter parameter = new TypeParameter(name, value);
-			parameter.Quantity = quantity;
-			parameter.Compatible = rule;
-			return parameter;
 		}
 
 		void AssertAnswers(ObjectTypeManager manager)

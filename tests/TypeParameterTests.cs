@@ -5,9 +5,9 @@ namespace SelroLia.Tests
 {
 	public class TypeParameterTests
 	{
-		static TypeParameter Parameter(string value, string quantity, ParameterInTestCompatibleTypes rule)
+		internal static TypeParameter Parameter(string name, string value, string quantity, ParameterInTestCompatibleTypes rule)
 		{
-			TypeParameter parameter = new TypeParameter("D", value);
+			TypeParameter parameter = new TypeParameter(name, value);
 			parameter.Quantity = quantity;
 			parameter.Compatible = rule;
 			return parameter;
@@ -23,26 +23,26 @@ namespace SelroLia.Tests
 		[InlineData(ParameterInTestCompatibleTypes.AEqualB, "five", "five", false)]
 		public void MeasuredValuesFollowTheRuleOfA(ParameterInTestCompatibleTypes rule, string a, string b, bool expected)
 		{
-			TypeParameter other = Parameter(b, "Length", ParameterInTestCompatibleTypes.NotUsed);
-			Assert.Equal(expected, Parameter(a, "Length", rule).TestCompatible(new QuantityManager(), other));
+			TypeParameter other = Parameter("D", b, "Length", ParameterInTestCompatibleTypes.NotUsed);
+			Assert.Equal(expected, Parameter("D", a, "Length", rule).TestCompatible(new QuantityManager(), other));
 		}
 
 		[Fact]
 		public void TextsCompareEqualOrNotEqual()
 		{
-			TypeParameter red = Parameter("red", "", ParameterInTestCompatibleTypes.NotUsed);
-			Assert.True(Parameter("red", "", ParameterInTestCompatibleTypes.AEqualB).TestCompatible(null, red));
-			Assert.False(Parameter("blue", "", ParameterInTestCompatibleTypes.AEqualB).TestCompatible(null, red));
-			Assert.True(Parameter("blue", "", ParameterInTestCompatibleTypes.AMoreB).TestCompatible(null, red));
-			Assert.False(Parameter("red", "", ParameterInTestCompatibleTypes.ALessB).TestCompatible(null, red));
+			TypeParameter red = Parameter("D", "red", "", ParameterInTestCompatibleTypes.NotUsed);
+			Assert.True(Parameter("D", "red", "", ParameterInTestCompatibleTypes.AEqualB).TestCompatible(null, red));
+			Assert.False(Parameter("D", "blue", "", ParameterInTestCompatibleTypes.AEqualB).TestCompatible(null, red));
+			Assert.True(Parameter("D", "blue", "", ParameterInTestCompatibleTypes.AMoreB).TestCompatible(null, red));
+			Assert.False(Parameter("D", "red", "", ParameterInTestCompatibleTypes.ALessB).TestCompatible(null, red));
 		}
 
 		[Fact]
 		public void DifferentQuantitiesAreNeverCompatible()
 		{
-			TypeParameter length = Parameter("5", "Length", ParameterInTestCompatibleTypes.AEqualB);
-			Assert.False(length.TestCompatible(null, Parameter("5", "Mass", ParameterInTestCompatibleTypes.AEqualB)));
-			Assert.False(length.TestCompatible(null, Parameter("5", "", ParameterInTestCompatibleTypes.AEqualB)));
+			TypeParameter length = Parameter("D", "5", "Length", ParameterInTestCompatibleTypes.AEqualB);
+			Assert.False(length.TestCompatible(null, Parameter("D", "5", "Mass", ParameterInTestCompatibleTypes.AEqualB)));
+			Assert.False(length.TestCompatible(null, Parameter("D", "5", "", ParameterInTestCompatibleTypes.AEqualB)));
 		}
 	}
 }
