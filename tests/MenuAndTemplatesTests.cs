@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using SelroLia.FunctionTemplates;
 using SelroLia.Model.Model3D;
 using Xunit;
@@ -82,6 +83,7 @@ namespace SelroLia.Tests
 			manager.UpdateMapTemplates();
 			manager.CreateRollBackPoint();
 			Assert.False(manager.IsAnyChangedSinceRollBackPoint());
+			Assert.True(manager.IsEqual(manager.GetExactCopy()));
 			helix.Name = "Helix";
 			Assert.True(manager.IsAnyChangedSinceRollBackPoint());
 			manager.CreateRollBackPoint();
@@ -107,6 +109,14 @@ namespace SelroLia.Tests
 			pair.Key = "b";
 			pair.Value = 2;
 			Assert.Equal(new[] { "CoordinateSystem", "Start", "Val", "Key", "Value" }, names);
+			// The handler's closure is not serializable, so the subscribers must stay out.
+			BinaryFormatter formatter = new BinaryFormatter();
+			MemoryStream stream = new MemoryStream();
+			formatter.Serialize(stream, pair);
+			formatter.Serialize(stream, wrapper);
+			stream.Position = 0;
+			Assert.Equal("b", ((KeyValuePairS<string, int>)formatter.Deserialize(stream)).Key);
+			Assert.Equal(2, ((WrapperS<int>)formatter.Deserialize(stream)).Val);
 		}
 	}
 }

@@ -383,13 +383,15 @@ namespace SelroLia.FunctionTemplates
 
 		public FunctionTemplatesManager GetExactCopy()
 		{
-			// The copy's map is left empty, so FindTemplate and Empty on it only work after
-			// UpdateMapTemplates is run on it.
+			// The copy's map is built from the copied templates, so FindTemplate and Empty work on
+			// it at once.
 			FunctionTemplatesManager manager_0 = new FunctionTemplatesManager(false);
 			ObservableCollection<FunctionTemplate> src_1 = new ObservableCollection<FunctionTemplate>();
 			foreach (FunctionTemplate funcTemplates_0 in _functionTemplates)
 				src_1.Add(funcTemplates_0.GetExactCopy());
 			manager_0._functionTemplates = src_1;
+			foreach (FunctionTemplate funcTemplates_1 in src_1)
+				manager_0._functionTemplatesMap[funcTemplates_1.ID] = funcTemplates_1;
 			return manager_0;
 		}
 

@@ -42,6 +42,7 @@ namespace SelroLia.Model.Model3D
 		private TValue m_Value;
 
 		// Событие
+		[field: NonSerialized]
 		public virtual event PropertyChangedEventHandler PropertyChanged;
 
 		protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)

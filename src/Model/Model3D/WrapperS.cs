@@ -15,6 +15,7 @@ namespace SelroLia.Model.Model3D
 		private TObj m_obj;
 
 		// Событие
+		[field: NonSerialized]
 		public virtual event PropertyChangedEventHandler PropertyChanged;
 		#endregion
 
