@@ -110,7 +110,6 @@ namespace SelroLia.Model.Model3D
 						m_parameters.Add(hashCode, param);
 					}
 				}
-				GC.KeepAlive(this);
 				return m_parameters;
 			}
 		}
@@ -124,7 +123,6 @@ namespace SelroLia.Model.Model3D
 				// The cache is cleared so the next read of Parameters rebuilds it from the new
 				// list.
 				m_parameters.Clear();
-				GC.KeepAlive(this);
 			}
 		}
 
@@ -190,7 +188,6 @@ namespace SelroLia.Model.Model3D
 				foreach (ObjectType type2 in m_children)
 					type1.AddChildren(type2.Copy(true));
 			}
-			GC.KeepAlive(this);
 			return type1;
 		}
 
@@ -243,7 +240,6 @@ namespace SelroLia.Model.Model3D
 					while (type != null);
 				}
 			}
-			GC.KeepAlive(this);
 			return bResult;
 		}
 
@@ -257,7 +253,6 @@ namespace SelroLia.Model.Model3D
 			{
 				result = compatible_types.Contains(track);
 			}
-			GC.KeepAlive(this);
 			return result;
 		}
 
@@ -271,7 +266,6 @@ namespace SelroLia.Model.Model3D
 			{
 				child.m_ParentType = this;
 				this.m_children.Add(child);
-				GC.KeepAlive(this);
 				return true;
 			}
 			return false;
@@ -284,7 +278,6 @@ namespace SelroLia.Model.Model3D
 
 			if (Parameters.TryGetValue(hashCode, out parameter))
 			{
-				GC.KeepAlive(this);
 				return parameter;
 			}
 
@@ -322,7 +315,6 @@ namespace SelroLia.Model.Model3D
 				}
 				while (node != null);
 			}
-			GC.KeepAlive(this);
 			return dictionary;
 		}
 
@@ -362,7 +354,6 @@ namespace SelroLia.Model.Model3D
 				}
 				while (type != null);
 			}
-			GC.KeepAlive(this);
 			return dictionary;
 		}
 
@@ -391,7 +382,6 @@ namespace SelroLia.Model.Model3D
 				list2 = new List<Guid>();
 
 			}
-			GC.KeepAlive(this);
 			return list2;
 		}
 
@@ -414,7 +404,6 @@ namespace SelroLia.Model.Model3D
 			{
 				list2 = new List<Guid>();
 			}
-			GC.KeepAlive(this);
 			return list2;
 		}
 
@@ -423,7 +412,6 @@ namespace SelroLia.Model.Model3D
 			if (!this.m_compatible_types.Contains(type))
 			{
 				this.m_compatible_types.Add(type);
-				GC.KeepAlive(this);
 				return true;
 			}
 			return false;
@@ -432,14 +420,12 @@ namespace SelroLia.Model.Model3D
 		public bool RemoveCompatibleType(Guid type)
 		{
 			bool flag = this.m_compatible_types.Remove(type);
-			GC.KeepAlive(this);
 			return flag;
 		}
 
 		public void RemoveAllCompatibleType()
 		{
 			this.m_compatible_types.Clear();
-			GC.KeepAlive(this);
 		}
 
 		public bool AddCompatibleTrack(Guid Type)
@@ -447,7 +433,6 @@ namespace SelroLia.Model.Model3D
 			if (!m_compatible_tracks.Contains(Type))
 			{
 				this.m_compatible_tracks.Add(Type);
-				GC.KeepAlive(this);
 				return true;
 			}
 			return false;
@@ -456,14 +441,12 @@ namespace SelroLia.Model.Model3D
 		public bool RemoveCompatibleTrack(Guid Type)
 		{
 			bool flag = this.m_compatible_tracks.Remove(Type);
-			GC.KeepAlive(this);
 			return flag;
 		}
 
 		public void RemoveAllCompatibleTrack()
 		{
 			this.m_compatible_tracks.Clear();
-			GC.KeepAlive(this);
 		}
 
 		private Guid m_Type;

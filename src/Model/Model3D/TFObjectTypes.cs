@@ -66,14 +66,13 @@ namespace SelroLia.Model.Model3D
         [XmlIgnore]
         public bool Empty
         {
-          [return: MarshalAs(UnmanagedType.U1)] get
+          get
           {
             int num;
             if (m_tracks.Count == 0 && m_types.Count == 0)
               num = 1;
             else
               num = 0;
-            GC.KeepAlive((object) this);
             return num != 0;
           }
         }
@@ -84,7 +83,6 @@ namespace SelroLia.Model.Model3D
             set { m_quantitymanager = value; }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool TestObjectCompatible(Guid objA, Guid objB)
         {
             ObjectType objectType1 = this.FindObject(objA);
@@ -96,11 +94,9 @@ namespace SelroLia.Model.Model3D
                     // Compatibility is decided by ObjectType.TestCompatible with the current
                     // quantity manager, which may be null if QManager was never set.
                     bool objectCompatible = objectType1.TestCompatible(this.m_quantitymanager, objectType2);
-                    GC.KeepAlive((object) this);
                     return objectCompatible;
                 }
             }
-            GC.KeepAlive((object) this);
             return false;
         }
 
@@ -108,7 +104,6 @@ namespace SelroLia.Model.Model3D
         /// Fills pobjA and pobjB with whatever was found, so a caller can tell which id failed to
         /// resolve. pobjB is cleared first because it stays null when objA does not resolve.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestObjectCompatible(Guid objA, Guid objB, ref ObjectType pobjA, ref ObjectType pobjB)
         {
             pobjB = (ObjectType) null;
@@ -125,21 +120,17 @@ namespace SelroLia.Model.Model3D
                     QuantityManager quantitymanager = this.m_quantitymanager;
                     ObjectType p = pobjB1;
                     int num = pobjA1.TestCompatible(quantitymanager, p) ? 1 : 0;
-                    GC.KeepAlive((object) this);
                     return num != 0;
                 }
             }
-            GC.KeepAlive((object) this);
             return false;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestObjectCompatible(ObjectType objA, List<string> parametersNameA, List<string> parametersValueA, ObjectType objB, List<string> parametersNameB, List<string> parametersValueB)
         {
             return true;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool TestObjectTrackCompatible(Guid objA, Guid trackA)
         {
             bool flag = false;
@@ -153,7 +144,6 @@ namespace SelroLia.Model.Model3D
                 for (ObjectType objectType = this.FindTrack(trackA); objectType != null && !flag; objectType = objectType.ParentType)
                   flag = objA1.TestTrackCompatible(objectType.Type);
             }
-            GC.KeepAlive((object) this);
             return flag;
         }
 
@@ -161,7 +151,6 @@ namespace SelroLia.Model.Model3D
         /// Out-parameter variant. ptrackA is left null when objA is unknown, because the track
         /// lookup is skipped in that case.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestObjectTrackCompatible(Guid objA, Guid trackA, ref ObjectType pobjA, ref ObjectType ptrackA)
         {
             bool flag = false;
@@ -175,11 +164,9 @@ namespace SelroLia.Model.Model3D
                 for (ObjectType pobjA1 = objectType; pobjA1 != null && !flag; pobjA1 = pobjA1.ParentType)
                   flag = pobjA.TestTrackCompatible(pobjA1.Type);
             }
-            GC.KeepAlive((object) this);
             return flag;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestObjectTrackCompatible(ObjectType objA, List<string> parametersNameA, List<string> parametersValueA, ObjectType objB, List<string> parametersNameB, List<string> parametersValueB)
         {
             return true;
@@ -189,7 +176,6 @@ namespace SelroLia.Model.Model3D
         /// Two tracks are compatible only when they resolve to the same type id. Unknown or empty
         /// ids give false. Parent types are not consulted here, unlike object-to-track tests.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool TestTrackCompatible(Guid trackA, Guid trackB)
         {
             bool flag = false;
@@ -207,11 +193,9 @@ namespace SelroLia.Model.Model3D
                     flag = num != 0;
                 }
             }
-            GC.KeepAlive((object) this);
             return flag;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestTrackCompatible(ObjectType trackA, List<string> parametersNameA, List<string> parametersValueA, ObjectType trackB, List<string> parametersNameB, List<string> parametersValueB)
         {
             return true;
@@ -221,7 +205,6 @@ namespace SelroLia.Model.Model3D
         /// Out-parameter variant of the track test. ptrackB is cleared first because it stays null
         /// when trackA does not resolve.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         internal bool TestTrackCompatible(Guid trackA, Guid trackB, ref ObjectType ptrackA, ref ObjectType ptrackB)
         {
             bool flag = false;
@@ -242,7 +225,6 @@ namespace SelroLia.Model.Model3D
                     flag = num != 0;
                 }
             }
-            GC.KeepAlive((object) this);
             return flag;
         }
 
@@ -267,7 +249,6 @@ namespace SelroLia.Model.Model3D
             objectType = (ObjectType) null;
             if (this.m_object_types.TryGetValue(id, out objectType))
             {
-              GC.KeepAlive((object) this);
               return objectType;
             }
           }
@@ -285,7 +266,6 @@ namespace SelroLia.Model.Model3D
             objectType = (ObjectType) null;
             if (this.m_track_types.TryGetValue(id, out objectType))
             {
-              GC.KeepAlive((object) this);
               return objectType;
             }
           }
@@ -400,7 +380,6 @@ namespace SelroLia.Model.Model3D
         /// <summary>
         /// Always returns true on success; every failure is thrown instead.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveToFile(string filePath)
         {
             XmlWriter writer = null;
@@ -444,7 +423,6 @@ namespace SelroLia.Model.Model3D
                 throw;
             }
 
-            GC.KeepAlive((object) this);
             return true;
         }
 
@@ -460,7 +438,6 @@ namespace SelroLia.Model.Model3D
                 map_types.Add(id_type, t);
                 BuildCacheTypes(t.Children, map_types);
             }
-            GC.KeepAlive((object) this);
         }
         
         /// <summary>
@@ -473,7 +450,6 @@ namespace SelroLia.Model.Model3D
                 t.ParentType = Parent;
                 SetParents(t.Children, t);
             }
-            GC.KeepAlive((object) this);
         }
     };
 
