@@ -106,8 +106,7 @@ namespace SelroLia.Model.Model3D
 					{
 						// Keys are name hash codes. Two names with the same hash make Add throw,
 						// and a duplicate name does the same.
-						int hashCode = param.Name.GetHashCode();
-						m_parameters.Add(hashCode, param);
+						m_parameters.Add(param.Name.GetHashCode(), param);
 					}
 				}
 				return m_parameters;
@@ -159,36 +158,34 @@ namespace SelroLia.Model.Model3D
 		/// </summary>
 		public ObjectType Copy(bool bChildren)
 		{
-			ObjectType type1 = new ObjectType();
-			Guid guid;
-			guid = Guid.NewGuid();
-			type1.m_Type = guid;
-			type1.m_Style = this.m_Style;
-			type1.m_ParentType = null;
-			type1.m_Title = this.Title;
-			type1.m_Comment = this.Comment;
-			type1.m_Icon = this.Icon;
-			type1.m_ObjectName = this.ObjectName;
-			type1.m_UsedParentParameters = this.m_UsedParentParameters;
-			type1.m_CanInsertInMidTrack = this.m_CanInsertInMidTrack;
-			foreach (Guid guid2 in this.m_compatible_tracks)
-				type1.AddCompatibleTrack(guid2);
+			ObjectType copy = new ObjectType();
+			copy.m_Type = Guid.NewGuid();
+			copy.m_Style = this.m_Style;
+			copy.m_ParentType = null;
+			copy.m_Title = this.Title;
+			copy.m_Comment = this.Comment;
+			copy.m_Icon = this.Icon;
+			copy.m_ObjectName = this.ObjectName;
+			copy.m_UsedParentParameters = this.m_UsedParentParameters;
+			copy.m_CanInsertInMidTrack = this.m_CanInsertInMidTrack;
+			foreach (Guid track in this.m_compatible_tracks)
+				copy.AddCompatibleTrack(track);
 
-			foreach (Guid guid3 in this.m_compatible_types)
-				type1.AddCompatibleType(guid3);
+			foreach (Guid type in this.m_compatible_types)
+				copy.AddCompatibleType(type);
 
 			List<TypeParameter> typeParameterList = new List<TypeParameter>();
 
 			foreach (TypeParameter param in this.m_parameters_list)
 				typeParameterList.Add(param.Copy());
 
-			type1.ParametersAsList = typeParameterList;
+			copy.ParametersAsList = typeParameterList;
 			if (bChildren)
 			{
-				foreach (ObjectType type2 in m_children)
-					type1.AddChildren(type2.Copy(true));
+				foreach (ObjectType child in m_children)
+					copy.AddChildren(child.Copy(true));
 			}
-			return type1;
+			return copy;
 		}
 
 		public static bool TestCompatible(QuantityManager manager, ObjectType a, ObjectType b)
@@ -211,8 +208,7 @@ namespace SelroLia.Model.Model3D
 					// ancestors are not checked.
 					do
 					{
-						Guid type2 = type.m_Type;
-						if (compatible_types.Contains(type2))
+						if (compatible_types.Contains(type.m_Type))
 						{
 							bResult = true;
 							Dictionary<int, TypeParameter> parameters = this.GetAllParameters(true);
@@ -221,12 +217,10 @@ namespace SelroLia.Model.Model3D
 							// incompatible pair makes the result false.
 							foreach (var pair in parameters)
 							{
-								TypeParameter parameter3 = null;
-								if (parameters2.TryGetValue(pair.Key, out parameter3))
+								TypeParameter parameter2 = null;
+								if (parameters2.TryGetValue(pair.Key, out parameter2))
 								{
-									TypeParameter parameter = pair.Value;
-									TypeParameter parameter2 = parameter3;
-									if (!parameter.TestCompatible(manager, parameter2))
+									if (!pair.Value.TestCompatible(manager, parameter2))
 									{
 										bResult = false;
 										break;
@@ -273,10 +267,9 @@ namespace SelroLia.Model.Model3D
 
 		public TypeParameter GetParameter(string name)
 		{
-			int hashCode = name.GetHashCode();
 			TypeParameter parameter = null;
 
-			if (Parameters.TryGetValue(hashCode, out parameter))
+			if (Parameters.TryGetValue(name.GetHashCode(), out parameter))
 			{
 				return parameter;
 			}
@@ -294,27 +287,22 @@ namespace SelroLia.Model.Model3D
 			ObjectType node;
 			Dictionary<int, TypeParameter> dictionary = new Dictionary<int, TypeParameter>();
 			node = this;
-			if (this != null)
+			do
 			{
-				do
+				foreach (var pair in node.Parameters)
 				{
-					foreach (var pair in node.Parameters)
+					if ((!bForTestCompatible || pair.Value.Compatible != ParameterInTestCompatibleTypes.NotUsed) && !dictionary.ContainsKey(pair.Key))
 					{
-						if ((!bForTestCompatible || pair.Value.Compatible != ParameterInTestCompatibleTypes.NotUsed) && !dictionary.ContainsKey(pair.Key))
-						{
-							TypeParameter parameter = pair.Value;
-							int key = pair.Key;
-							dictionary.Add(key, parameter);
-						}
+						dictionary.Add(pair.Key, pair.Value);
 					}
-					if (node.m_UsedParentParameters)
-						node = node.m_ParentType;
-					else
-						node = null;
-
 				}
-				while (node != null);
+				if (node.m_UsedParentParameters)
+					node = node.m_ParentType;
+				else
+					node = null;
+
 			}
+			while (node != null);
 			return dictionary;
 		}
 
@@ -324,16 +312,15 @@ namespace SelroLia.Model.Model3D
 		/// </summary>
 		public Dictionary<int, TypeParameter> GetParentsParameters()
 		{
-			ObjectType node;
+			ObjectType type;
 			Dictionary<int, TypeParameter> dictionary = new Dictionary<int, TypeParameter>();
 
 			if (m_UsedParentParameters)
-				node = m_ParentType;
+				type = m_ParentType;
 			else
-				node = null;
+				type = null;
 
-			ObjectType type = node;
-			if (node != null)
+			if (type != null)
 			{
 				do
 				{
@@ -341,9 +328,7 @@ namespace SelroLia.Model.Model3D
 					{
 						if (!this.Parameters.ContainsKey(pair.Key) && !dictionary.ContainsKey(pair.Key))
 						{
-							TypeParameter parameter = pair.Value;
-							int key = pair.Key;
-							dictionary.Add(key, parameter);
+							dictionary.Add(pair.Key, pair.Value);
 						}
 					}
 					if (type.m_UsedParentParameters)
@@ -372,17 +357,17 @@ namespace SelroLia.Model.Model3D
 				type = type.m_ParentType;
 			}
 
-			List<Guid> list2;
+			List<Guid> list;
 			if (type != null)
 			{
-				list2 = type.m_compatible_types;
+				list = type.m_compatible_types;
 			}
 			else
 			{
-				list2 = new List<Guid>();
+				list = new List<Guid>();
 
 			}
-			return list2;
+			return list;
 		}
 
 		public List<Guid> GetAllCompatibleTracks()
@@ -395,16 +380,16 @@ namespace SelroLia.Model.Model3D
 
 				type = type.m_ParentType;
 			}
-			List<Guid> list2;
+			List<Guid> list;
 			if (type != null)
 			{
-				list2 = type.m_compatible_tracks;
+				list = type.m_compatible_tracks;
 			}
 			else
 			{
-				list2 = new List<Guid>();
+				list = new List<Guid>();
 			}
-			return list2;
+			return list;
 		}
 
 		public bool AddCompatibleType(Guid type)
@@ -419,8 +404,7 @@ namespace SelroLia.Model.Model3D
 
 		public bool RemoveCompatibleType(Guid type)
 		{
-			bool flag = this.m_compatible_types.Remove(type);
-			return flag;
+			return this.m_compatible_types.Remove(type);
 		}
 
 		public void RemoveAllCompatibleType()
@@ -440,8 +424,7 @@ namespace SelroLia.Model.Model3D
 
 		public bool RemoveCompatibleTrack(Guid Type)
 		{
-			bool flag = this.m_compatible_tracks.Remove(Type);
-			return flag;
+			return this.m_compatible_tracks.Remove(Type);
 		}
 
 		public void RemoveAllCompatibleTrack()

@@ -68,12 +68,7 @@ namespace SelroLia.Model.Model3D
         {
           get
           {
-            int num;
-            if (m_tracks.Count == 0 && m_types.Count == 0)
-              num = 1;
-            else
-              num = 0;
-            return num != 0;
+            return m_tracks.Count == 0 && m_types.Count == 0;
           }
         }
 
@@ -93,8 +88,7 @@ namespace SelroLia.Model.Model3D
                 {
                     // Compatibility is decided by ObjectType.TestCompatible with the current
                     // quantity manager, which may be null if QManager was never set.
-                    bool objectCompatible = objectType1.TestCompatible(this.m_quantitymanager, objectType2);
-                    return objectCompatible;
+                    return objectType1.TestCompatible(this.m_quantitymanager, objectType2);
                 }
             }
             return false;
@@ -106,21 +100,14 @@ namespace SelroLia.Model.Model3D
         /// </summary>
         internal bool TestObjectCompatible(Guid objA, Guid objB, ref ObjectType pobjA, ref ObjectType pobjB)
         {
-            pobjB = (ObjectType) null;
-            ObjectType objA1 = this.FindObject(objA);
-            pobjA = objA1;
-            if (objA1 != null)
+            pobjB = null;
+            pobjA = this.FindObject(objA);
+            if (pobjA != null)
             {
-                ObjectType objectType = this.FindObject(objB);
-                pobjB = objectType;
-                if (objectType != null)
+                pobjB = this.FindObject(objB);
+                if (pobjB != null)
                 {
-                    ObjectType pobjA1 = pobjA;
-                    ObjectType pobjB1 = objectType;
-                    QuantityManager quantitymanager = this.m_quantitymanager;
-                    ObjectType p = pobjB1;
-                    int num = pobjA1.TestCompatible(quantitymanager, p) ? 1 : 0;
-                    return num != 0;
+                    return pobjA.TestCompatible(this.m_quantitymanager, pobjB);
                 }
             }
             return false;
@@ -134,15 +121,15 @@ namespace SelroLia.Model.Model3D
         public bool TestObjectTrackCompatible(Guid objA, Guid trackA)
         {
             bool flag = false;
-            ObjectType objA1 = this.FindObject(objA);
-            if (objA1 != null)
+            ObjectType objectType = this.FindObject(objA);
+            if (objectType != null)
             {
                 // Walks from the track up through its ParentType chain and stops at the first
                 // match. An object compatible with a parent track type is therefore compatible
                 // with every descendant track. This relies on ParentType having been set by
                 // SetParents.
-                for (ObjectType objectType = this.FindTrack(trackA); objectType != null && !flag; objectType = objectType.ParentType)
-                  flag = objA1.TestTrackCompatible(objectType.Type);
+                for (ObjectType track = this.FindTrack(trackA); track != null && !flag; track = track.ParentType)
+                  flag = objectType.TestTrackCompatible(track.Type);
             }
             return flag;
         }
@@ -154,15 +141,13 @@ namespace SelroLia.Model.Model3D
         internal bool TestObjectTrackCompatible(Guid objA, Guid trackA, ref ObjectType pobjA, ref ObjectType ptrackA)
         {
             bool flag = false;
-            ptrackA = (ObjectType) null;
-            ObjectType objA1 = this.FindObject(objA);
-            pobjA = objA1;
-            if (objA1 != null)
+            ptrackA = null;
+            pobjA = this.FindObject(objA);
+            if (pobjA != null)
             {
-                ObjectType objectType = this.FindTrack(trackA);
-                ptrackA = objectType;
-                for (ObjectType pobjA1 = objectType; pobjA1 != null && !flag; pobjA1 = pobjA1.ParentType)
-                  flag = pobjA.TestTrackCompatible(pobjA1.Type);
+                ptrackA = this.FindTrack(trackA);
+                for (ObjectType track = ptrackA; track != null && !flag; track = track.ParentType)
+                  flag = pobjA.TestTrackCompatible(track.Type);
             }
             return flag;
         }
@@ -185,12 +170,7 @@ namespace SelroLia.Model.Model3D
                 ObjectType objectType2 = this.FindTrack(trackB);
                 if (objectType2 != null)
                 {
-                    int num;
-                    if (!objectType2.Type.Equals(objectType1.Type))
-                      num = flag ? 1 : 0;
-                    else
-                      num = 1;
-                    flag = num != 0;
+                    flag = objectType2.Type.Equals(objectType1.Type);
                 }
             }
             return flag;
@@ -208,21 +188,14 @@ namespace SelroLia.Model.Model3D
         internal bool TestTrackCompatible(Guid trackA, Guid trackB, ref ObjectType ptrackA, ref ObjectType ptrackB)
         {
             bool flag = false;
-            ptrackB = (ObjectType) null;
-            ObjectType objectType = this.FindTrack(trackA);
-            ptrackA = objectType;
-            if (objectType != null)
+            ptrackB = null;
+            ptrackA = this.FindTrack(trackA);
+            if (ptrackA != null)
             {
-                ObjectType p = this.FindTrack(trackB);
-                ptrackB = p;
-                if (p != null)
+                ptrackB = this.FindTrack(trackB);
+                if (ptrackB != null)
                 {
-                    int num;
-                    if (!ptrackA.Type.Equals(ptrackB.Type))
-                      num = flag ? 1 : 0;
-                    else
-                      num = 1;
-                    flag = num != 0;
+                    flag = ptrackA.Type.Equals(ptrackB.Type);
                 }
             }
             return flag;
@@ -246,13 +219,12 @@ namespace SelroLia.Model.Model3D
           ObjectType objectType = null;
           if (!id.Equals(Guid.Empty))
           {
-            objectType = (ObjectType) null;
             if (this.m_object_types.TryGetValue(id, out objectType))
             {
               return objectType;
             }
           }
-          return (ObjectType) null;
+          return null;
         }
 
         /// <summary>
@@ -263,13 +235,12 @@ namespace SelroLia.Model.Model3D
           ObjectType objectType = null;
           if (!id.Equals(Guid.Empty))
           {
-            objectType = (ObjectType) null;
             if (this.m_track_types.TryGetValue(id, out objectType))
             {
               return objectType;
             }
           }
-          return (ObjectType) null;
+          return null;
         }
 
         public void UpdateMapObjects()
@@ -302,12 +273,11 @@ namespace SelroLia.Model.Model3D
         public static ObjectType NewTrackType()
         {
             ObjectType ret_track = new ObjectType();
-            Guid id_track = Guid.NewGuid();
-            ret_track.Type = id_track;
+            ret_track.Type = Guid.NewGuid();
 
             // Производим первоначальную инициализацию
-            ret_track.Title = "Track_" + (Globals.track_counter).ToString();
-            ret_track.ObjectName = "TrackName_" + (Globals.track_counter).ToString();
+            ret_track.Title = "Track_" + Globals.track_counter.ToString();
+            ret_track.ObjectName = "TrackName_" + Globals.track_counter.ToString();
             ret_track.ParametersAsList.Add(new TypeParameter("MinSegmentLength", "0"));
             ret_track.ParametersAsList.Add(new TypeParameter("MinCurvatureRadius", "0"));
             ret_track.ParametersAsList.Add(new TypeParameter("SegmentTypes", "Polyline, SplineToPoint, SplineToPolyline, OnPath, OnSurface"));
@@ -324,12 +294,11 @@ namespace SelroLia.Model.Model3D
         public static ObjectType NewObjectType()
         {
             ObjectType ret = new ObjectType();
-            Guid id = Guid.NewGuid();
-            ret.Type = id;
+            ret.Type = Guid.NewGuid();
 
             // Производим первоначальную инициализацию
-            ret.Title = "Object_" + (Globals.type_counter).ToString();
-            ret.ObjectName = "ObjectName_" + (Globals.type_counter).ToString();
+            ret.Title = "Object_" + Globals.type_counter.ToString();
+            ret.ObjectName = "ObjectName_" + Globals.type_counter.ToString();
             Globals.type_counter++;
             return ret;
         }
@@ -434,8 +403,7 @@ namespace SelroLia.Model.Model3D
         {
             foreach (ObjectType t in types)
             {
-                Guid id_type = t.Type;
-                map_types.Add(id_type, t);
+                map_types.Add(t.Type, t);
                 BuildCacheTypes(t.Children, map_types);
             }
         }
