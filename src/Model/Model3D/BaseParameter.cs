@@ -23,12 +23,7 @@ namespace SelroLia.Model.Model3D
 		{
 			get
 			{
-				int _result_pwd;
-				if (this.m_parameter == null)
-					_result_pwd = 0;
-				else
-					_result_pwd = 1;
-				return (_result_pwd != 0);
+				return this.m_parameter != null;
 			}
 		}
 
@@ -60,54 +55,29 @@ namespace SelroLia.Model.Model3D
 								{
 									if (_pitct_rpA == ParameterInTestCompatibleTypes.ALessEqualB)
 									{
-										int _result_pwd_03;
 										// Plain double comparison, so NaN on either side fails
 										// every test.
-										if (_rpA.Value <= _rpB.Value)
-											_result_pwd_03 = 1;
-										else
-											_result_pwd_03 = 0;
-										result = (_result_pwd_03 != 0);
+										result = _rpA.Value <= _rpB.Value;
 									}
 								}
 								else
 								{
-									int _result_pwd_02;
-									if (_rpA.Value < _rpB.Value)
-										_result_pwd_02 = 1;
-									else
-										_result_pwd_02 = 0;
-									result = (_result_pwd_02 != 0);
+									result = _rpA.Value < _rpB.Value;
 								}
 							}
 							else
 							{
-								int _result_pwd_01;
-								if (_rpA.Value >= _rpB.Value)
-									_result_pwd_01 = 1;
-								else
-									_result_pwd_01 = 0;
-								result = (_result_pwd_01 != 0);
+								result = _rpA.Value >= _rpB.Value;
 							}
 						}
 						else
 						{
-							int _result_pwd_0;
-							if (_rpA.Value > _rpB.Value)
-								_result_pwd_0 = 1;
-							else
-								_result_pwd_0 = 0;
-							result = (_result_pwd_0 != 0);
+							result = _rpA.Value > _rpB.Value;
 						}
 					}
 					else
 					{
-						int _result_pwd;
-						if (_rpA.Value == _rpB.Value)
-							_result_pwd = 1;
-						else
-							_result_pwd = 0;
-						result = (_result_pwd != 0);
+						result = _rpA.Value == _rpB.Value;
 					}
 				}
 			}
@@ -126,15 +96,12 @@ namespace SelroLia.Model.Model3D
 								if (_pitct_0 == ParameterInTestCompatibleTypes.AMoreB
 								  || _pitct_0 == ParameterInTestCompatibleTypes.ALessB)
 								{
-									string _value_tpB_0 = _tpB.Value;
-									result = (string.Equals(_tpA.Value, _value_tpB_0) == false);
+									result = (string.Equals(_tpA.Value, _tpB.Value) == false);
 								}
 							}
 							else
 							{
-								string _value_tpB;
-								_value_tpB = _tpB.Value;
-								result = string.Equals(_tpA.Value, _value_tpB);
+								result = string.Equals(_tpA.Value, _tpB.Value);
 							}
 						}
 					}
