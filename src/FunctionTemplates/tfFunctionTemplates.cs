@@ -233,8 +233,7 @@ namespace SelroLia.FunctionTemplates
 		/// </summary>
 		public FunctionTemplate()
 		{
-			Guid _id_0 = Guid.NewGuid();
-			ID = _id_0;
+			ID = Guid.NewGuid();
 		}
 
 		/// <summary>
@@ -243,10 +242,9 @@ namespace SelroLia.FunctionTemplates
 		/// </summary>
 		public FunctionTemplate Copy()
 		{
-			FunctionTemplate _src_0 = GetExactCopy();
-			Guid _id_0 = Guid.NewGuid();
-			_src_0.ID = _id_0;
-			return _src_0;
+			FunctionTemplate copy = GetExactCopy();
+			copy.ID = Guid.NewGuid();
+			return copy;
 		}
 
 		/// <summary>
@@ -408,8 +406,7 @@ namespace SelroLia.FunctionTemplates
 		/// </summary>
 		public bool IsEqual(FunctionTemplatesManager otherManager)
 		{
-			int _funcTempCount_0 = otherManager._functionTemplates.Count;
-			if (_functionTemplates.Count != _funcTempCount_0)
+			if (_functionTemplates.Count != otherManager._functionTemplates.Count)
 				return false;
 			foreach (FunctionTemplate functemp_0 in _functionTemplates)
 			{
@@ -429,10 +426,9 @@ namespace SelroLia.FunctionTemplates
 		/// </summary>
 		public bool IsAnyChangedSinceRollBackPoint()
 		{
-			FunctionTemplatesManager _rbs_0 = _rollBackState;
-			if (_rbs_0 == null)
+			if (_rollBackState == null)
 				return false;
-			return !_rbs_0.IsEqual(this);
+			return !_rollBackState.IsEqual(this);
 		}
 
 		public void UpdateMapTemplates()
@@ -444,9 +440,7 @@ namespace SelroLia.FunctionTemplates
 			{
 				if (funcTempl_0.CoordinateSystem == null)
 					funcTempl_0.CoordinateSystem = "Cartesian";
-				Dictionary<Guid, FunctionTemplate> _map_0 = _functionTemplatesMap;
-				Guid _guid_0 = funcTempl_0.ID;
-				_map_0.Add(_guid_0, funcTempl_0);
+				_functionTemplatesMap.Add(funcTempl_0.ID, funcTempl_0);
 			}
 		}
 

@@ -20,8 +20,7 @@ namespace SelroLia.Model.Model3D
 			set
 			{
 				m_Key = value;
-				string _key_0 = KeyName;
-				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(_key_0));
+				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(KeyName));
 			}
 		}
 		private TKey m_Key;
@@ -35,8 +34,7 @@ namespace SelroLia.Model.Model3D
 			set
 			{
 				m_Value = value;
-				string _value_0 = ValueName;
-				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(_value_0));
+				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(ValueName));
 			}
 		}
 		private TValue m_Value;

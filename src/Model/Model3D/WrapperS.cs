@@ -38,8 +38,7 @@ namespace SelroLia.Model.Model3D
 				this.m_obj = value;
 				// The name passed must stay "Val" to match the property, or bindings miss the
 				// change.
-				string _val_0 = "Val";
-				this.raise_PropertyChanged(this, new PropertyChangedEventArgs(_val_0));
+				this.raise_PropertyChanged(this, new PropertyChangedEventArgs("Val"));
 			}
 		}
 		#endregion
@@ -59,8 +58,7 @@ namespace SelroLia.Model.Model3D
 		/// </summary>
 		public WrapperS(WrapperS<TObj> wrap)
 		{
-			TObj _src_0 = wrap.m_obj;
-			this.m_obj = _src_0;
+			this.m_obj = wrap.m_obj;
 		}
 		#endregion
 
